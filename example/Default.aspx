@@ -13,6 +13,7 @@
     }
 
     bool Edit { get { return Request.QueryString["edit"] == "1"; } }
+    EditorPartCollection Editors;
 
     PropertyInfo[] Browsable()
     {
@@ -22,11 +23,12 @@
     // Runs before the part's OnLoad: the tool pane's post, then the connection.
     protected void Page_Load(object sender, EventArgs e)
     {
+        if (Edit) Editors = Part.CreateEditorParts();
         if (Edit && Request.HttpMethod == "POST")
         {
             foreach (var p in Browsable())
                 if (Request.Form[p.Name] != null) p.SetValue(Part, Convert.ChangeType(Request.Form[p.Name], p.PropertyType));
-            foreach (EditorPart editor in Part.CreateEditorParts()) editor.ApplyChanges();
+            foreach (EditorPart editor in Editors) editor.ApplyChanges();
         }
         if (Request.QueryString["filter"] != null) Part.SetConnectionInterface(new FilterField());
     }
@@ -51,7 +53,7 @@
                 + "' value='" + HttpUtility.HtmlAttributeEncode(Convert.ToString(p.GetValue(Part))) + "'></label></p>";
         }
         html += "<button>OK</button></form>";
-        foreach (EditorPart editor in Part.CreateEditorParts()) html += Zone(editor.Title, editor);
+        foreach (EditorPart editor in Editors) html += Zone(editor.Title, editor);
         return html;
     }
 </script>
