@@ -5,11 +5,17 @@
 <%@ Import Namespace="System.Web.UI.WebControls.WebParts" %>
 <%@ Register TagPrefix="mf" Namespace="MeldeFen" Assembly="MeldeFen" %>
 <script runat="server">
-    // Stands in for a SharePoint filter web part: its field is the 'filter' query-string parameter.
+    // Stands in for a SharePoint filter web part: its field is the 'filter' query-string parameter,
+    // handed on as a number when it reads as one, as a list's Number column is.
     class FilterField : IWebPartField
     {
         public System.ComponentModel.PropertyDescriptor Schema { get { return null; } }
-        public void GetFieldValue(FieldCallback callback) { callback(HttpContext.Current.Request.QueryString["filter"]); }
+        public void GetFieldValue(FieldCallback callback)
+        {
+            string value = HttpContext.Current.Request.QueryString["filter"];
+            long number;
+            callback(long.TryParse(value, out number) ? (object)number : value);
+        }
     }
 
     bool Edit { get { return Request.QueryString["edit"] == "1"; } }

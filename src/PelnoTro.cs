@@ -90,7 +90,7 @@ namespace MeldeFen
         {
             if ((objField != null) && !(objField is System.DBNull ) )
             {
-                myField = (string)objField;
+                myField = objField.ToString();
             }
         }
 

@@ -107,6 +107,7 @@ namespace MeldeFen.Tests
             Assert.Equal("contoso", Timeline(html));
             Assert.Contains("Connected:True", html);
             Assert.Equal("mssharepoint", Timeline(Page("filter=", Chrome)));
+            Assert.Equal("104958162837", Timeline(Page("filter=104958162837", Chrome)));
         }
     }
 }
