@@ -76,9 +76,9 @@ namespace MeldeFen
         public override EditorPartCollection CreateEditorParts()
         {
             ArrayList editorArray = new ArrayList();
-            MyEditor tb1 = new MyEditor();
-            tb1.ID = this.ID + "_editorPart";
-            editorArray.Add(tb1);
+            MyEditor editor = new MyEditor();
+            editor.ID = this.ID + "_editorPart";
+            editorArray.Add(editor);
             return new EditorPartCollection(editorArray);
         }
 
@@ -116,10 +116,10 @@ namespace MeldeFen
             if (!ua.Contains("chrome/") && !_Options.Contains("IE10=0"))
             { 
                 dmp += "<br>setting Edge Mode..";
-                HtmlMeta viewPort = new HtmlMeta();
-                viewPort.HttpEquiv = "X-UA-Compatible";
-                viewPort.Content = "IE=edge";
-                Page.Header.Controls.AddAt(0, viewPort);
+                HtmlMeta edgeModeMeta = new HtmlMeta();
+                edgeModeMeta.HttpEquiv = "X-UA-Compatible";
+                edgeModeMeta.Content = "IE=edge";
+                Page.Header.Controls.AddAt(0, edgeModeMeta);
             }
         }
 
@@ -156,18 +156,18 @@ namespace MeldeFen
                 dmp += "<li>Option " + HttpUtility.HtmlEncode(key) + "=" + HttpUtility.HtmlEncode(pval); 
             }
             //connect field
-            bool xfc = (myProvider != null);
-            if (trace) { writer.Write("<br>Connected:" + xfc); }
+            bool connected = (myProvider != null);
+            if (trace) { writer.Write("<br>Connected:" + connected); }
             try
             {
-                if (xfc && !(myField is System.DBNull) && !string.IsNullOrEmpty(myField)) { TimelineWP = myField; }
+                if (connected && !(myField is System.DBNull) && !string.IsNullOrEmpty(myField)) { TimelineWP = myField; }
             }
             catch (Exception ex)
             {
                 writer.Write("Connection Error:" + ex.Message);
             }
 
-            if (string.IsNullOrEmpty(TimelineWP) && !xfc) { writer.Write("Web Part not yet configured!"); return; }  
+            if (string.IsNullOrEmpty(TimelineWP) && !connected) { writer.Write("Web Part not yet configured!"); return; }  
             
             if (!string.IsNullOrEmpty(css))
             {
