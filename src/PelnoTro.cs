@@ -137,10 +137,9 @@ namespace MeldeFen
             string Header = "";
             
             //parse options
-            string options = _Options;
             string key, pval;
             int p;
-            foreach (string s in options.Split('|'))
+            foreach (string s in _Options.Split('|'))
             {
                 key = s;
                 pval = "";
@@ -160,7 +159,7 @@ namespace MeldeFen
             if (trace) { writer.Write("<br>Connected:" + connected); }
             try
             {
-                if (connected && !(myField is System.DBNull) && !string.IsNullOrEmpty(myField)) { TimelineWP = myField; }
+                if (connected && !string.IsNullOrEmpty(myField)) { TimelineWP = myField; }
             }
             catch (Exception ex)
             {
